@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class SpawnBonusParticle : MonoBehaviour
+{
+    public GameObject bonusParticle;
+    public Sprite bonusSprite;
+
+    /// <summary>
+    /// Spawns the particle one unit above this object; bonusSprite, when set, replaces its sprite.
+    /// </summary>
+    public GameObject Particle()
+    {
+        GameObject Part = Instantiate(bonusParticle, transform.position + Vector3.up, new Quaternion(0, 0, 0, 0));
+        SpriteRenderer spr = Part.GetComponent<SpriteRenderer>();
+        if (spr != null && bonusSprite != null)
+        {
+            spr.sprite = bonusSprite;
+        }
+
+        return Part;
+    }
+}
