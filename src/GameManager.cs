@@ -49,6 +49,7 @@ public class GameManager : MonoBehaviour
     {
         allowEntityMovement = true;
         tempInfinityHighScore = PlayerPrefs.GetInt("GM/tempInfinityHighScore", 0);
+        InitializeLevel();
     }
 
     // Update is called once per frame
