@@ -326,7 +326,7 @@ public class EntityController : MonoBehaviour
                         // The spawned entity's speed is negated when this Paratroopa is moving
                         // right. That only keeps the direction if the prefab's own vel is
                         // negative.
-                        if (vel > 0f) { entity.GetComponent<EntityController>().vel *= Mathf.Abs(vel) / vel; }
+                        if (vel > 0f) { entity.GetComponent<EntityController>().vel *= -1f; }
                         entity.transform.localScale = transform.localScale;
                         alive = false;
                         Destroy(gameObject);
