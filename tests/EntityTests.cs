@@ -332,4 +332,53 @@ public class EntityTests : SceneTest
         Assert.Equal(0f, fuzzy.transform.position.x);
         Assert.Equal(5f, carried.transform.position.x);
     }
+
+    [Fact]
+    public void IceTakesTheEntitysSizeAndThawsWhereItRests()
+    {
+        Loader();
+        Ground(0f, -1f, 20f);
+        EntityController goomba = Entity("Goomba", 0f, 0f);
+        goomba.spriteSize = new Vector2(1f, 2f);
+        goomba.Freeze(IcePrefab());
+        Run(1f / 60f);
+        FrozenEnemy ice = Object.FindObjectOfType<FrozenEnemy>();
+        Assert.Equal(new Vector2(1.125f, 2.125f), ice.GetComponent<BoxCollider2D>().size);
+        Assert.Equal(new Vector2(0f, 0.5f), ice.GetComponent<BoxCollider2D>().offset);
+        Assert.Same(ice.frozenSprites[0], ice.spriteRenderers[0].sprite);
+        Assert.Same(goomba.GetComponent<SpriteRenderer>().sprite, ice.enemy.sprite);
+        Run(11.8f);
+        Assert.True(ice != null);
+        Run(0.3f);
+        Assert.True(ice == null && goomba.alive);
+        Assert.Equal(0f, goomba.transform.position.y, 1);
+    }
+
+    [Fact]
+    public void IceWaitsWhilePausedShakesThenFallsAndShatters()
+    {
+        Loader();
+        Ground(0f, -4f, 20f);
+        EntityController goomba = Entity("Goomba", 0f, 0f, 0f, 0f);
+        goomba.Freeze(IcePrefab());
+        GameManager.allowEntityMovement = false;
+        Run(5f);
+        FrozenEnemy ice = Object.FindObjectOfType<FrozenEnemy>();
+        Assert.Equal(0f, ice.transform.position.y);
+        GameManager.allowEntityMovement = true;
+        Run(1f);
+        Assert.Equal(0f, ice.spriteRenderers[0].transform.localPosition.x);
+        Run(2.5f);
+        float shake = 0f;
+        for (int i = 0; i < 5; i++)
+        {
+            Run(1f / 60f);
+            shake = Mathf.Abs(ice.spriteRenderers[0].transform.localPosition.x) + shake;
+        }
+        Assert.True(shake > 0.05f && ice.transform.position.y == 0f);
+        Run(1.5f);
+        Assert.True(ice == null);
+        Assert.False(goomba.alive);
+        Assert.True(goomba.transform.position.y > -4f);
+    }
 }
