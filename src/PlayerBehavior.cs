@@ -8,10 +8,6 @@ public class PlayerBehavior : MonoBehaviour
     /// </summary>
     public int powerup = 0;
     public int ammo = 0;
-    /// <summary>
-    /// Seconds the player cannot be hurt after losing a power-up.
-    /// </summary>
-    public float safeTime = 2f;
     private float safeUntil = 0f;
     private bool dead = false;
 
@@ -28,8 +24,9 @@ public class PlayerBehavior : MonoBehaviour
         if (dead || Time.time < safeUntil) { return; }
         if (powerup > 0)
         {
+            // The player cannot be hurt for two seconds after losing a power-up.
             powerup = 0;
-            safeUntil = Time.time + safeTime;
+            safeUntil = Time.time + 2f;
         }
         else
         {

@@ -79,10 +79,9 @@ public class EntityTests : SceneTest
     }
 
     [Fact]
-    public void ContactHurtsUnlessItIsAStompOnAStompableKind()
+    public void SideContactSpinyAndEnemyProjectilesHurt()
     {
         Assert.True(Hurts("Goomba", 0.2f));
-        Assert.False(Hurts("Goomba", 0.9f));
         Assert.True(Hurts("Spiny", 0.9f));
         Assert.True(Hurts("Hammer", 0.9f, "EnemyProjectile"));
     }

@@ -131,18 +131,6 @@ public class MenuTests : SceneTest
     }
 
     [Fact]
-    public void DeathFadeLetsEntitiesMoveAgain()
-    {
-        Engine.scenes["Next"] = () => loads++;
-        SceneFader fader = Fader();
-        GameManager.allowEntityMovement = false;
-        fader.FadeToFromDeath("Next");
-        Run(2.1f);
-        Assert.Equal(1, loads);
-        Assert.True(GameManager.allowEntityMovement);
-    }
-
-    [Fact]
     public void CreditsScrollWithTheVerticalAxisWithinBounds()
     {
         GameObject credits = new GameObject("Credits", typeof(RectTransform));

@@ -36,7 +36,7 @@ public class PlayerTests : SceneTest
             Fader();
             Loader();
             Player(0f, 0f, 0f);
-            Entity("Spiny", 0.5f, 0f, 0f, 0f);
+            if (builds == 1) { Entity("Spiny", 0.5f, 0f, 0f, 0f); }
         };
         SceneManager.LoadScene("Level");
         Run(0.1f);
@@ -46,6 +46,7 @@ public class PlayerTests : SceneTest
         Run(0.1f);
         Assert.Equal(2, builds);
         Assert.Equal("Level", SceneManager.GetActiveScene().name);
+        Assert.True(GameManager.allowEntityMovement);
     }
 
     [Fact]

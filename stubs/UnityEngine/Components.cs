@@ -50,7 +50,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public void SetTrigger(string name) { parameters[name] = true; }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) ? (float)v : 0f; }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && (bool)v; }
     }
 
