@@ -178,15 +178,17 @@ namespace UnityEngine
         private static void Touch()
         {
             List<BoxCollider2D> boxes = Boxes();
+            List<GameObject> owners = boxes.ConvertAll(Owner);
+            Vector2[] centers = new Vector2[boxes.Count], halves = new Vector2[boxes.Count];
+            for (int i = 0; i < boxes.Count; i++) { Bounds(boxes[i], out centers[i], out halves[i]); }
             HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < boxes.Count; i++)
             {
                 for (int j = i + 1; j < boxes.Count; j++)
                 {
-                    if (Owner(boxes[i]) == Owner(boxes[j])) { continue; }
-                    Bounds(boxes[i], out Vector2 a, out Vector2 ha);
-                    Bounds(boxes[j], out Vector2 b, out Vector2 hb);
-                    if (Math.Abs(a.x - b.x) <= ha.x + hb.x + 0.001f && Math.Abs(a.y - b.y) <= ha.y + hb.y + 0.001f) { now.Add((boxes[i], boxes[j])); }
+                    if (owners[i] == owners[j]) { continue; }
+                    Vector2 d = centers[i] - centers[j], h = halves[i] + halves[j];
+                    if (Math.Abs(d.x) <= h.x + 0.001f && Math.Abs(d.y) <= h.y + 0.001f) { now.Add((boxes[i], boxes[j])); }
                 }
             }
             foreach ((Collider2D, Collider2D) pair in now)
@@ -213,7 +215,8 @@ namespace UnityEngine
         private static void Tell(Collider2D box, string message, object other)
         {
             if (box.destroyed) { return; }
-            foreach (GameObject g in new[] { box.gameObject, Owner(box) == box.gameObject ? null : Owner(box) })
+            GameObject owner = Owner(box);
+            foreach (GameObject g in new[] { box.gameObject, owner == box.gameObject ? null : owner })
             {
                 if (g == null || !g.activeInHierarchy) { continue; }
                 foreach (Component c in g.components.ToArray())
