@@ -32,6 +32,7 @@ public class FrozenEnemy : MonoBehaviour
                 // The offset grows the block up and to the right from a 1x1 base. For example,
                 // size (1,2) gives offset (0,0.5).
                 c.offset = (sizes[i] - new Vector2(1f, 1f))/2f;
+                x = c.offset.x;
                 spriteRenderers[0].sprite = frozenSprites[i];
                 spriteRenderers[0].transform.localPosition = new Vector3(c.offset.x, c.offset.y, 0f);
                 spriteRenderers[1].transform.localScale = sizes[i];
@@ -48,7 +49,7 @@ public class FrozenEnemy : MonoBehaviour
         // The shake is a 0.1 sine wobble, applied in the last 3 s and in the warning window.
         // During the warning it is suppressed while the block is resting on ground.
         if (unfreezeTime < 3f || (unfreezeTime > 8f && unfreezeTime < 9.5f && !stable)) { p = 0.1f * Mathf.Sin(Time.time * 50f); }
-        foreach (SpriteRenderer i in spriteRenderers) { i.transform.localPosition = new Vector3(p, i.transform.localPosition.y, 0f); }
+        foreach (SpriteRenderer i in spriteRenderers) { i.transform.localPosition = new Vector3(x + p, i.transform.localPosition.y, 0f); }
     }
 
     void OnCollisionStay2D(Collision2D collision)

@@ -338,12 +338,13 @@ public class EntityTests : SceneTest
         Loader();
         Ground(0f, -1f, 20f);
         EntityController goomba = Entity("Goomba", 0f, 0f);
-        goomba.spriteSize = new Vector2(1f, 2f);
+        goomba.spriteSize = new Vector2(2f, 2f);
         goomba.Freeze(IcePrefab());
         Run(1f / 60f);
         FrozenEnemy ice = Object.FindObjectOfType<FrozenEnemy>();
-        Assert.Equal(new Vector2(1.125f, 2.125f), ice.GetComponent<BoxCollider2D>().size);
-        Assert.Equal(new Vector2(0f, 0.5f), ice.GetComponent<BoxCollider2D>().offset);
+        Assert.Equal(new Vector2(2.125f, 2.125f), ice.GetComponent<BoxCollider2D>().size);
+        Assert.Equal(new Vector2(0.5f, 0.5f), ice.GetComponent<BoxCollider2D>().offset);
+        Assert.Equal(0.5f, ice.spriteRenderers[1].transform.localPosition.x);
         Assert.Same(ice.frozenSprites[0], ice.spriteRenderers[0].sprite);
         Assert.Same(goomba.GetComponent<SpriteRenderer>().sprite, ice.enemy.sprite);
         Run(11.8f);

@@ -139,7 +139,7 @@ public abstract class SceneTest
         return g;
     }
 
-    // The ice block an iceball leaves: sized for entities of sprite size (1, 2).
+    // The ice block an iceball leaves: sized for entities of sprite size (2, 2).
     protected static GameObject IcePrefab()
     {
         GameObject ice = new GameObject("Ice", typeof(Rigidbody2D));
@@ -148,7 +148,7 @@ public abstract class SceneTest
         FrozenEnemy frozen = ice.AddComponent<FrozenEnemy>();
         frozen.enemy = Child("Enemy", ice).AddComponent<SpriteRenderer>();
         frozen.spriteRenderers = new[] { Child("Block", ice).AddComponent<SpriteRenderer>(), Child("Shine", ice).AddComponent<SpriteRenderer>() };
-        frozen.sizes = new[] { new Vector2(1f, 2f) };
+        frozen.sizes = new[] { new Vector2(2f, 2f) };
         frozen.frozenSprites = new[] { new Sprite() };
         frozen.breakParticles = Prefab(new GameObject("Shards", typeof(SpriteRenderer)));
         return Prefab(ice);
