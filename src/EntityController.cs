@@ -314,7 +314,7 @@ public class EntityController : MonoBehaviour
                             collisionObject.GetComponent<PlayerBehavior>().TakeDamage();
                         }
                     }
-                    else if (metadata[0] < 1990f) { FindObjectOfType<AudioManager>().PlaySound("Knock"); GameObject entity = Instantiate(references[0], transform.position, new Quaternion(0f, 0f, 0f, 0f)); float vx = Mathf.Abs(entity.GetComponent<EntityController>().vel); entity.GetComponent<EntityController>().vel = (collisionObject.transform.position.x < transform.position.x) ? vx : -vx; alive = false; Destroy(gameObject); } //make koopa turtle a shell
+                    else if (metadata[0] < 1990f) { FindObjectOfType<AudioManager>().PlaySound("Knock"); GameObject entity = Instantiate(references[0], transform.position, Quaternion.identity); float vx = Mathf.Abs(entity.GetComponent<EntityController>().vel); entity.GetComponent<EntityController>().vel = (collisionObject.transform.position.x < transform.position.x) ? vx : -vx; alive = false; Destroy(gameObject); } //make koopa turtle a shell
                 }
                 if (entityName == "Paratroopa")
                 {
@@ -322,7 +322,7 @@ public class EntityController : MonoBehaviour
                     {
                         collisionObject.GetComponent<PlayerBehavior>().Bounce(1f);
                         FindObjectOfType<AudioManager>().PlaySound("Stomp");
-                        GameObject entity = Instantiate(references[0], transform.position, new Quaternion(0f, 0f, 0f, 0f));
+                        GameObject entity = Instantiate(references[0], transform.position, Quaternion.identity);
                         // The spawned entity's speed is negated when this Paratroopa is moving
                         // right. That only keeps the direction if the prefab's own vel is
                         // negative.

@@ -40,8 +40,7 @@ public class SceneFader : MonoBehaviour
         {
             // At speed 0.5 a fade lasts about two seconds.
             t -= Time.deltaTime * speed;
-            fadeCurve.Evaluate(t);
-            image.color = new Color(0f, 0f, 0f, t);
+            image.color = new Color(0f, 0f, 0f, fadeCurve.Evaluate(t));
             yield return 0;
         }
 
@@ -56,8 +55,7 @@ public class SceneFader : MonoBehaviour
         while (t < 1f)
         {
             t += Time.deltaTime * speed;
-            fadeCurve.Evaluate(t);
-            image.color = new Color(0f, 0f, 0f, t);
+            image.color = new Color(0f, 0f, 0f, fadeCurve.Evaluate(t));
             yield return 0;
         }
 

@@ -10,7 +10,7 @@ public class SpawnBonusParticle : MonoBehaviour
     /// </summary>
     public GameObject Particle()
     {
-        GameObject Part = Instantiate(bonusParticle, transform.position + Vector3.up, new Quaternion(0, 0, 0, 0));
+        GameObject Part = Instantiate(bonusParticle, transform.position + Vector3.up, Quaternion.identity);
         SpriteRenderer spr = Part.GetComponent<SpriteRenderer>();
         if (spr != null && bonusSprite != null)
         {
