@@ -8,7 +8,7 @@ public class Spawner : MonoBehaviour
 {
 
     public GameObject spawn;
-    private GameObject escort;
+    private GameObject spawned;
     
     public float interval = 3f;
 
@@ -44,20 +44,15 @@ public class Spawner : MonoBehaviour
         if (checkPlayer)
         {
             playerInPlace = false;
-            GameObject[] P = GameObject.FindGameObjectsWithTag("Player");
+            GameObject[] players = GameObject.FindGameObjectsWithTag("Player");
             
-            foreach (GameObject Player in P)
+            foreach (GameObject player in players)
             {
-                bool conditionOne = outputDir.x < 0;
-                bool conditionTwo = Player.transform.position.x < transform.position.x;
-                bool conditionThree = outputDir.x >= 0;
-                bool conditionFour = Player.transform.position.x > transform.position.x;
-
-                if (conditionOne && conditionTwo)
+                if (outputDir.x < 0 && player.transform.position.x < transform.position.x)
                 {
                     playerInPlace = true;
                 }
-                if (conditionThree && conditionFour)
+                if (outputDir.x >= 0 && player.transform.position.x > transform.position.x)
                 {
                     playerInPlace = true;
                 }
@@ -121,20 +116,20 @@ public class Spawner : MonoBehaviour
 
     private void Spawn()
     {
-        escort = (GameObject)Instantiate(spawn, transform.position + outputDir, transform.rotation);
+        spawned = Instantiate(spawn, transform.position + outputDir, transform.rotation);
         // When outputDir points right, scale and vel are mirrored so the spawn faces and moves
         // right.
         if (outputDir.x > 0)
         {
-            EntityController E = escort.GetComponent<EntityController>();
-            if (E != null)
+            EntityController entity = spawned.GetComponent<EntityController>();
+            if (entity != null)
             {
-                Vector3 Scale = escort.transform.localScale;
-                escort.transform.localScale = new Vector3(
-                    -Scale.x,
-                    Scale.y,
-                    Scale.z);
-                E.vel *= -1f;
+                Vector3 scale = spawned.transform.localScale;
+                spawned.transform.localScale = new Vector3(
+                    -scale.x,
+                    scale.y,
+                    scale.z);
+                entity.vel *= -1f;
             }
         }
     }
