@@ -59,21 +59,21 @@ public class InfiniteModeGeneration : MonoBehaviour
 
             //easy mode is the default
             //increments to medium after 500 distance
-            float medGen = 1;
-            // Hard chance is hardMed / (1 + mediumMod + hardMed). At 1500 distance, mediumMod = 2
-            // and hardMed = 2, so hard is 2/5; otherwise medium wins 2/3 of the time.
+            float easyMod = 1;
+            // Hard chance is hardMod / (easyMod + mediumMod + hardMod). At 1500 distance,
+            // mediumMod = 2 and hardMod = 2, so hard is 2/5; otherwise medium wins 2/3 of the time.
             float mediumMod = (distanceGenerated < 500) ? 0 : (distanceGenerated - 500) / 500f;
             //increments to hard after 1000
-            float hardMed = (distanceGenerated < 1000) ? 0 : (distanceGenerated - 1000) / 250f;
+            float hardMod = (distanceGenerated < 1000) ? 0 : (distanceGenerated - 1000) / 250f;
 
             //Generate higher difficulty with scaling rates
-            if (hardMed > Random.Range(0f, medGen + mediumMod + hardMed) &&
+            if (hardMod > Random.Range(0f, easyMod + mediumMod + hardMod) &&
                 newGen.GetComponent<InfiniteModeGeneration>().difficultyGens.Length > 2)
             {
                 newGen.GetComponent<InfiniteModeGeneration>().difficultyGens[2].SetActive(true);
                 newGen.GetComponent<InfiniteModeGeneration>().difficultyGens[0].SetActive(false);
             }
-            else if (mediumMod > Random.Range(0f, medGen + mediumMod) &&
+            else if (mediumMod > Random.Range(0f, easyMod + mediumMod) &&
                 newGen.GetComponent<InfiniteModeGeneration>().difficultyGens.Length > 1)
             {
                 newGen.GetComponent<InfiniteModeGeneration>().difficultyGens[1].SetActive(true);
