@@ -18,14 +18,14 @@ public class SceneFader : MonoBehaviour
         StartCoroutine(FadeIn());
     }
 
-    public void FadeTo(string S)
+    public void FadeTo(string sceneName)
     {
-        StartCoroutine(FadeOut(S, ""));
+        StartCoroutine(FadeOut(sceneName, ""));
     }
 
-    public void FadeToFromDeath(string S)
+    public void FadeToFromDeath(string sceneName)
     {
-        StartCoroutine(FadeOut(S, "death"));
+        StartCoroutine(FadeOut(sceneName, "death"));
     }
 
     IEnumerator FadeIn()
@@ -47,7 +47,7 @@ public class SceneFader : MonoBehaviour
         image.enabled = false;
     }
     
-    IEnumerator FadeOut(string S, string K)
+    IEnumerator FadeOut(string sceneName, string kind)
     {
         image.enabled = true;
         float t = 0f;
@@ -60,8 +60,8 @@ public class SceneFader : MonoBehaviour
         }
 
         // Only death fades set allowEntityMovement back on; ordinary fades leave it unchanged.
-        SceneManager.LoadScene(S);
-        if (K == "death")
+        SceneManager.LoadScene(sceneName);
+        if (kind == "death")
         {
             GameManager.allowEntityMovement = true;
         }
