@@ -219,9 +219,9 @@ public class EntityController : MonoBehaviour
         if (b.GetComponent<BlockController>() != null) { b.GetComponent<BlockController>().Trigger(gameObject); }
     }
 
-    void OnCollisionEnter2D(Collision2D collider)
+    void OnCollisionEnter2D(Collision2D collision)
     {
-        GameObject collisionObject = collider.gameObject;
+        GameObject collisionObject = collision.gameObject;
         if (collisionObject.tag == "Player" && entityName == "Powerup" && alive)
         {
             // A repeat power-up, or a basic one picked up while the player already has something
@@ -235,11 +235,11 @@ public class EntityController : MonoBehaviour
         TriggerBlock(collisionObject);
     }
 
-    void OnCollisionStay2D(Collision2D collider)
+    void OnCollisionStay2D(Collision2D collision)
     {
         if (alive)
         {
-            GameObject collisionObject = collider.gameObject;
+            GameObject collisionObject = collision.gameObject;
             if (collisionObject.tag == "Player")
             {
                 if (entityName == "Spiny" || entityName == "Fuzzy") { collisionObject.GetComponent<PlayerBehavior>().TakeDamage(); } //takes away hitpoint

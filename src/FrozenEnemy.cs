@@ -49,7 +49,7 @@ public class FrozenEnemy : MonoBehaviour
         // The shake is a 0.1 sine wobble, applied in the last 3 s and in the warning window.
         // During the warning it is suppressed while the block is resting on ground.
         if (unfreezeTime < 3f || (unfreezeTime > 8f && unfreezeTime < 9.5f && !stable)) { p = 0.1f * Mathf.Sin(Time.time * 50f); }
-        foreach (SpriteRenderer i in spriteRenderers) { i.transform.localPosition = new Vector3(x + p, i.transform.localPosition.y, 0f); }
+        foreach (SpriteRenderer s in spriteRenderers) { s.transform.localPosition = new Vector3(x + p, s.transform.localPosition.y, 0f); }
     }
 
     void OnCollisionStay2D(Collision2D collision)
