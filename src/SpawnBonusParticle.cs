@@ -10,13 +10,13 @@ public class SpawnBonusParticle : MonoBehaviour
     /// </summary>
     public GameObject Particle()
     {
-        GameObject Part = Instantiate(bonusParticle, transform.position + Vector3.up, Quaternion.identity);
-        SpriteRenderer spr = Part.GetComponent<SpriteRenderer>();
+        GameObject particle = Instantiate(bonusParticle, transform.position + Vector3.up, Quaternion.identity);
+        SpriteRenderer spr = particle.GetComponent<SpriteRenderer>();
         if (spr != null && bonusSprite != null)
         {
             spr.sprite = bonusSprite;
         }
 
-        return Part;
+        return particle;
     }
 }
