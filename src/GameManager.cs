@@ -71,7 +71,7 @@ public class GameManager : MonoBehaviour
             {
                 timerRate = 1f;
             }
-            else if (distance < 3177.5) { timerRate = Mathf.Pow(distance - 490, ((float)distance / 40000f)) - 0.01f; } //distance seems to slow down significantly.
+            else if (distance < 3177.5) { timerRate = Mathf.Pow(distance - 490, (distance / 40000f)) - 0.01f; } //distance seems to slow down significantly.
             else { timerRate = Mathf.Log(distance - 1500) / 2f - 1.85f; } //drastically slow the decent, seems to flatten out here.
         }
         // The clamp runs even while paused, so time gained from kills can never go above timerMax.

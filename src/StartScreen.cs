@@ -38,7 +38,7 @@ public class StartScreen : MonoBehaviour
 
             // && binds tighter than ||, so this is the Start Game button alone, or joystick
             // buttons 4 and 5 held together.
-            if (Input.GetButtonDown("Start Game") || Input.GetKey("joystick button " + 4.ToString()) && Input.GetKey("joystick button " + 5.ToString()))
+            if (Input.GetButtonDown("Start Game") || Input.GetKey("joystick button 4") && Input.GetKey("joystick button 5"))
             {
                 // A null startButton does not gate starting; otherwise the button must be active
                 // and enabled.
